@@ -77,10 +77,7 @@ namespace EasySync
         #endregion
 
         #region Klassenvariablen
-        /// <summary>
-        /// Nothing in this class sets this field, so the German texts are always the ones shown.
-        /// </summary>
-        private bool LANG_DE = true;
+        private bool LANG_DE = System.Threading.Thread.CurrentThread.CurrentCulture.TwoLetterISOLanguageName == "de";
         #endregion
         /// <summary>
         /// The DataContext binds the scalar fields. The include and exclude lists are copied into

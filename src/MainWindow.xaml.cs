@@ -61,8 +61,8 @@ namespace EasySync
             Log("Startup");
 
 
-            // The app only ends by explicit shutdown, so closing or minimising to the tray does
-            // not end the process by itself.
+            // The app only ends by explicit shutdown, so minimising to the tray does not end the
+            // process; Hauptfenster_Closed ends it when the main window closes.
             Application.Current.ShutdownMode = ShutdownMode.OnExplicitShutdown;
             MyLocalAppData = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + @"\Vendor Tools\EasySync";
             Konfigurationsdatei = MyLocalAppData + @"\config.xml";
@@ -1181,7 +1181,7 @@ Eine erweiterte Fehlermeldung wurde bereits in die Zwischenablage kopiert und ka
                 sAufgabe.Zielordner = meinedialog.zielordner;
                 sAufgabe.User = meinedialog.user;
                 sAufgabe.Pass = Encryption.EncryptString(meinedialog.tb_pass.Password, "FolderSync");
-                sAufgabe.Timer = Convert.ToInt32(meinedialog.UD_SyncTimer_Delay.Value);
+                sAufgabe.Timer = meinedialog.timer;
                 sAufgabe.Timer2 = sAufgabe.Timer;
 
                 sAufgabe.Timer_aktiv = meinedialog.Timer_aktiv;
@@ -1226,7 +1226,7 @@ Eine erweiterte Fehlermeldung wurde bereits in die Zwischenablage kopiert und ka
             sAufgabe.Zielordner = meinedialog.zielordner;
             sAufgabe.User = meinedialog.user;
             sAufgabe.Pass = Encryption.EncryptString(meinedialog.tb_pass.Password, "FolderSync");
-            sAufgabe.Timer = Convert.ToInt32(meinedialog.UD_SyncTimer_Delay.Value);
+            sAufgabe.Timer = meinedialog.timer;
             sAufgabe.Timer2 = sAufgabe.Timer;
 
             sAufgabe.Timer_aktiv = meinedialog.Timer_aktiv;
@@ -1361,7 +1361,7 @@ Eine erweiterte Fehlermeldung wurde bereits in die Zwischenablage kopiert und ka
             sAufgabe.Zielordner = meinedialog.zielordner;
             sAufgabe.User = meinedialog.user;
             sAufgabe.Pass = Encryption.EncryptString(meinedialog.tb_pass.Password, "FolderSync");
-            sAufgabe.Timer = Convert.ToInt32(meinedialog.UD_SyncTimer_Delay.Value);
+            sAufgabe.Timer = meinedialog.timer;
 
             sAufgabe.Timer_aktiv = meinedialog.Timer_aktiv;
             sAufgabe.Option_Loeschen = meinedialog.Option_Loeschen;
@@ -1369,6 +1369,7 @@ Eine erweiterte Fehlermeldung wurde bereits in die Zwischenablage kopiert und ka
             sAufgabe.Option_Unterordner = meinedialog.Option_Unterordner;
             sAufgabe.Option_InUse = meinedialog.Option_InUse;
             sAufgabe.Option_Versteckt = meinedialog.Option_Versteckt;
+            sAufgabe.Option_Beidseitig = meinedialog.Option_Beidseitig;
             sAufgabe.Tage_Include = meinedialog.Tage_Include;
             sAufgabe.Liste_Include = meinedialog.Liste_Include;
             sAufgabe.Liste_Exclude = meinedialog.Liste_Exclude;
@@ -1617,6 +1618,7 @@ Eine erweiterte Fehlermeldung wurde bereits in die Zwischenablage kopiert und ka
         {
             // ignored
         }
+        Application.Current.Shutdown();
     }
 }
 }
