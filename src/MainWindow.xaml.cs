@@ -474,7 +474,7 @@ Eine erweiterte Fehlermeldung wurde bereits in die Zwischenablage kopiert und ka
                 Konfigurationsdaten.Autostart = false;
                 Konfigurationsdaten.Info = false;
                 Konfigurationsdaten.Sync_Start = false;
-                Konfigurationsdaten.Sync_Timer = false;
+                Konfigurationsdaten.Sync_Timer = true;
                 Konfigurationsdaten.Sync_Timer_Delay = 5;
                 Konfigurationsdaten.Warnung = false;
                 Konfigurationsdaten.Notification = true;
