@@ -224,8 +224,8 @@ namespace EasySync
 
 
         /// <summary>
-        /// Only an exactly empty result is skipped; duplicates and text with only spaces are added
-        /// as they are.
+        /// An empty result, or null from a cancelled dialog, is skipped; duplicates and text with
+        /// only spaces are added as they are.
         /// </summary>
         private void Btn_Add_Inklude_Click(object sender, RoutedEventArgs e)
         {
@@ -238,7 +238,7 @@ namespace EasySync
             {
                 InputBoxResult = DialogManager.ShowModalInputExternal(this, "Add text", "Please enter text that must be included in the file name. You can also specify a file extension so that only certain file types are considered (Example: .jpg for JPG Files). Case is not considered.");
             }
-            if(InputBoxResult != "")
+            if(!string.IsNullOrEmpty(InputBoxResult))
             {
                 lb_Include.Items.Add(InputBoxResult);
             }
@@ -267,7 +267,7 @@ namespace EasySync
             {
                 InputBoxResult = DialogManager.ShowModalInputExternal(this, "Add text", "Please enter text which may not be included in the file name. You can also specify a file extension to exclude file types (Example: .jpg for JPG Files). Case is not considered.");
             }
-            if (InputBoxResult != "")
+            if (!string.IsNullOrEmpty(InputBoxResult))
             {
                 lb_Exclude.Items.Add(InputBoxResult);
             }

@@ -241,10 +241,12 @@ namespace EasySync
                 {
                     // The Run entry under HKCU starts the app at logon with the argument
                     // "autostart". Errors, such as a missing value on delete, are ignored.
-                    RegistryKey rk = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true);
-                    Assembly curAssembly = Assembly.GetExecutingAssembly();
-                    rk.SetValue(curAssembly.GetName().Name, curAssembly.Location + " autostart");
-                    curAssembly = null;
+                    using (RegistryKey rk = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true))
+                    {
+                        Assembly curAssembly = Assembly.GetExecutingAssembly();
+                        rk.SetValue(curAssembly.GetName().Name, curAssembly.Location + " autostart");
+                        curAssembly = null;
+                    }
                 }
                 catch
                 {
@@ -255,10 +257,12 @@ namespace EasySync
             {
                 try
                 {
-                    RegistryKey rk = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true);
-                    Assembly curAssembly = Assembly.GetExecutingAssembly();
-                    rk.DeleteValue(curAssembly.GetName().Name);
-                    curAssembly = null;
+                    using (RegistryKey rk = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true))
+                    {
+                        Assembly curAssembly = Assembly.GetExecutingAssembly();
+                        rk.DeleteValue(curAssembly.GetName().Name);
+                        curAssembly = null;
+                    }
                 }
                 catch
                 {
@@ -767,9 +771,10 @@ Eine erweiterte Fehlermeldung wurde bereits in die Zwischenablage kopiert und ka
 
         // The copy buffer is 512 KB, and progress is updated once per buffer.
         const int bufferSize = 524288; // 1024 * 512 = 512 KB
+        FileStream read = null;
+        FileStream write = null;
         try
         {
-            FileStream read;
             // Without Option_InUse, the source is opened with FileShare.None, so a file that
             // another process holds open fails to copy and the error is logged.
             if (job.Option_InUse == false)
@@ -782,7 +787,7 @@ Eine erweiterte Fehlermeldung wurde bereits in die Zwischenablage kopiert und ka
                 read = new FileStream(source.FullName
               , FileMode.Open, FileAccess.Read, FileShare.Read);
             }
-            FileStream write = new FileStream(target.FullName
+            write = new FileStream(target.FullName
             , FileMode.Create, FileAccess.Write);
             long total = 0;
             long tot = read.Length;
@@ -812,6 +817,12 @@ Eine erweiterte Fehlermeldung wurde bereits in die Zwischenablage kopiert und ka
         catch (System.Exception ex)
         {
             Log((LANG_DE ? "Fehler beim Kopieren: " : "Error while copying: ") + ex.Message, true);
+        }
+        finally
+        {
+            // A failed copy must not leave the source or the target open and locked.
+            read?.Close();
+            write?.Close();
         }
     }
 
@@ -1520,10 +1531,12 @@ Eine erweiterte Fehlermeldung wurde bereits in die Zwischenablage kopiert und ka
             {
                 try
                 {
-                    RegistryKey rk = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true);
-                    Assembly curAssembly = Assembly.GetExecutingAssembly();
-                    rk.SetValue(curAssembly.GetName().Name, curAssembly.Location + " autostart");
-                    curAssembly = null;
+                    using (RegistryKey rk = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true))
+                    {
+                        Assembly curAssembly = Assembly.GetExecutingAssembly();
+                        rk.SetValue(curAssembly.GetName().Name, curAssembly.Location + " autostart");
+                        curAssembly = null;
+                    }
                 }
                 catch
                 {
@@ -1534,10 +1547,12 @@ Eine erweiterte Fehlermeldung wurde bereits in die Zwischenablage kopiert und ka
             {
                 try
                 {
-                    RegistryKey rk = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true);
-                    Assembly curAssembly = Assembly.GetExecutingAssembly();
-                    rk.DeleteValue(curAssembly.GetName().Name);
-                    curAssembly = null;
+                    using (RegistryKey rk = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true))
+                    {
+                        Assembly curAssembly = Assembly.GetExecutingAssembly();
+                        rk.DeleteValue(curAssembly.GetName().Name);
+                        curAssembly = null;
+                    }
                 }
                 catch
                 {
