@@ -19,28 +19,25 @@ namespace EasySync
         public string RegNr4
         { get { return tb_RegNr4.Text; } }
         
-        /// <summary>
-        /// The casts to bool are kept as written; these getters only read the switch state.
-        /// </summary>
         public bool Autostart
-        { get { return (bool)(this.Option_Autostart.IsOn); } }
+        { get { return this.Option_Autostart.IsOn; } }
         public bool Info
-        { get { return (bool)(this.Option_Info.IsOn); } }
+        { get { return this.Option_Info.IsOn; } }
         public bool SyncStart
-        { get { return (bool)(this.Option_SyncStart.IsOn); } }
+        { get { return this.Option_SyncStart.IsOn; } }
         /// <summary>
         /// Always true here; the timer is set per task in Konfiguration_Auftrag, not in this
         /// window.
         /// </summary>
         public bool SyncTimer
-        { get { return (bool)(true); } }
+        { get { return true; } }
         public bool Notification
-        { get { return (bool)(this.Option_Notification.IsOn); } }
+        { get { return this.Option_Notification.IsOn; } }
         /// <summary>
         /// Always 1 here; per-task delays come from UD_SyncTimer_Delay in Konfiguration_Auftrag.
         /// </summary>
         public int SyncTimer_Delay
-        {  get { return (int)(1); } }
+        {  get { return 1; } }
 
         #region Konstruktor
 

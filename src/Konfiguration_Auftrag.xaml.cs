@@ -33,17 +33,17 @@ namespace EasySync
         { get { return Option_SyncTimer.IsOn; } }
         
         public bool Option_Unterordner
-        { get { return (bool)(ts_Option_Unterordner.IsOn); } }
+        { get { return ts_Option_Unterordner.IsOn; } }
         public bool Option_InUse
-        { get { return (bool)(ts_Option_InUse.IsOn); } }
+        { get { return ts_Option_InUse.IsOn; } }
         public bool Option_Versteckt
-        { get { return (bool)(ts_Option_Versteckt.IsOn); } }
+        { get { return ts_Option_Versteckt.IsOn; } }
         public bool Option_System
-        { get { return (bool)(ts_Option_System.IsOn); } }
+        { get { return ts_Option_System.IsOn; } }
         public bool Option_Loeschen
-        { get { return (bool)(ts_Option_Loeschen.IsOn); } }
+        { get { return ts_Option_Loeschen.IsOn; } }
         public bool Option_Beidseitig
-        { get { return (bool)(ts_Option_Beidseitig.IsOn); } }
+        { get { return ts_Option_Beidseitig.IsOn; } }
         /// <summary>
         /// An empty field counts as 0, which the text in TB_Tage describes as taking all files.
         /// </summary>

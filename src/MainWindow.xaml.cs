@@ -245,7 +245,6 @@ namespace EasySync
                     {
                         Assembly curAssembly = Assembly.GetExecutingAssembly();
                         rk.SetValue(curAssembly.GetName().Name, curAssembly.Location + " autostart");
-                        curAssembly = null;
                     }
                 }
                 catch
@@ -261,7 +260,6 @@ namespace EasySync
                     {
                         Assembly curAssembly = Assembly.GetExecutingAssembly();
                         rk.DeleteValue(curAssembly.GetName().Name);
-                        curAssembly = null;
                     }
                 }
                 catch
@@ -859,21 +857,21 @@ Eine erweiterte Fehlermeldung wurde bereits in die Zwischenablage kopiert und ka
                 // Paths that don't start with a backslash get the \\?\ prefix so long local paths
                 // are accepted. Paths that already start with a backslash, such as UNC shares, are
                 // used as typed.
-                diSource = new DirectoryInfo(@"\\?\" + job.Ausgangsordner.ToString());
+                diSource = new DirectoryInfo(@"\\?\" + job.Ausgangsordner);
             }
             else
             {
-                diSource = new DirectoryInfo(job.Ausgangsordner.ToString());
+                diSource = new DirectoryInfo(job.Ausgangsordner);
             }
 
             DirectoryInfo diTarget;
             if (!job.Zielordner.StartsWith(@"\"))
             {
-                diTarget = new DirectoryInfo(@"\\?\" + job.Zielordner.ToString());
+                diTarget = new DirectoryInfo(@"\\?\" + job.Zielordner);
             }
             else
             {
-                diTarget = new DirectoryInfo(job.Zielordner.ToString());
+                diTarget = new DirectoryInfo(job.Zielordner);
             }
             job.Fortschritt = 0;
             Log((LANG_DE ? "Synchronisation gestartet: " : "Synchronization started: ") + job.Name + " : " + job.Ausgangsordner + " -> " + job.Zielordner, true);
@@ -1042,21 +1040,21 @@ Eine erweiterte Fehlermeldung wurde bereits in die Zwischenablage kopiert und ka
                     DirectoryInfo diSource;
                     if (!aufgaben.Ausgangsordner.StartsWith(@"\"))
                     {
-                        diSource = new DirectoryInfo(@"\\?\" + aufgaben.Ausgangsordner.ToString());
+                        diSource = new DirectoryInfo(@"\\?\" + aufgaben.Ausgangsordner);
                     }
                     else
                     {
-                        diSource = new DirectoryInfo(aufgaben.Ausgangsordner.ToString());
+                        diSource = new DirectoryInfo(aufgaben.Ausgangsordner);
                     }
 
                     DirectoryInfo diTarget;
                     if (!aufgaben.Zielordner.StartsWith(@"\"))
                     {
-                        diTarget = new DirectoryInfo(@"\\?\" + aufgaben.Zielordner.ToString());
+                        diTarget = new DirectoryInfo(@"\\?\" + aufgaben.Zielordner);
                     }
                     else
                     {
-                        diTarget = new DirectoryInfo(aufgaben.Zielordner.ToString());
+                        diTarget = new DirectoryInfo(aufgaben.Zielordner);
                     }
                     aufgaben.Fortschritt = 0;
                     Log((LANG_DE ? "Synchronisierung gestartet: " : "Synchronize") + aufgaben.Name + " : " + aufgaben.Ausgangsordner + " -> " + aufgaben.Zielordner, true);
@@ -1535,7 +1533,6 @@ Eine erweiterte Fehlermeldung wurde bereits in die Zwischenablage kopiert und ka
                     {
                         Assembly curAssembly = Assembly.GetExecutingAssembly();
                         rk.SetValue(curAssembly.GetName().Name, curAssembly.Location + " autostart");
-                        curAssembly = null;
                     }
                 }
                 catch
@@ -1551,7 +1548,6 @@ Eine erweiterte Fehlermeldung wurde bereits in die Zwischenablage kopiert und ka
                     {
                         Assembly curAssembly = Assembly.GetExecutingAssembly();
                         rk.DeleteValue(curAssembly.GetName().Name);
-                        curAssembly = null;
                     }
                 }
                 catch
