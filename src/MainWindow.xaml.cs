@@ -577,11 +577,11 @@ Eine erweiterte Fehlermeldung wurde bereits in die Zwischenablage kopiert und ka
         // Prüfe, ob zu loeschende Datei existiert im Quellverzeichnis; wenn nicht: löschen!
         if (job.Option_Unterordner)
         {
-            foreach (DirectoryInfo diSourceSubDir in Zielordner.GetDirectories())
+            foreach (DirectoryInfo diTargetSubDir in Zielordner.GetDirectories())
             {
                 // Subfolders are handled first so their files are gone before the folder itself is
                 // deleted.
-                DeleteinTarget(diSourceSubDir, new DirectoryInfo(Ausgangsordner.FullName + @"\" + diSourceSubDir.Name), job);
+                DeleteinTarget(diTargetSubDir, new DirectoryInfo(Ausgangsordner.FullName + @"\" + diTargetSubDir.Name), job);
             }
         }
 
@@ -693,17 +693,17 @@ Eine erweiterte Fehlermeldung wurde bereits in die Zwischenablage kopiert und ka
             // case. An empty list keeps all files.
             if (job.Liste_Include.Count > 0)
             {
-               string fil = fi.Name.ToLower();
-                bool fila = false;
+               string dateiname = fi.Name.ToLower();
+                bool gefunden = false;
                 foreach (var suchbegriff in job.Liste_Include)
                 {
-                   if(fil.Contains(suchbegriff.ToLower()))
+                   if(dateiname.Contains(suchbegriff.ToLower()))
                    {
-                        fila = true;
+                        gefunden = true;
                    }
                    
                 }
-                if(!fila)
+                if(!gefunden)
                 {
                     continue;
                 }
@@ -713,17 +713,17 @@ Eine erweiterte Fehlermeldung wurde bereits in die Zwischenablage kopiert und ka
             // even if it was included.
             if (job.Liste_Exclude.Count > 0)
             {
-                string fil = fi.Name.ToLower();
-                bool fila = false;
+                string dateiname = fi.Name.ToLower();
+                bool gefunden = false;
                 foreach (var suchbegriff in job.Liste_Exclude)
                 {
-                    if (fil.Contains(suchbegriff.ToLower()))
+                    if (dateiname.Contains(suchbegriff.ToLower()))
                     {
-                        fila = true;
+                        gefunden = true;
                     }
 
                 }
-                if (fila)
+                if (gefunden)
                 {
                     continue;
                 }
@@ -788,7 +788,7 @@ Eine erweiterte Fehlermeldung wurde bereits in die Zwischenablage kopiert und ka
             write = new FileStream(target.FullName
             , FileMode.Create, FileAccess.Write);
             long total = 0;
-            long tot = read.Length;
+            long length = read.Length;
             byte[] buffer = new byte[bufferSize];
             int bytesRead;
             while ((bytesRead = read.Read(buffer, 0, bufferSize)) > 0)
@@ -798,10 +798,10 @@ Eine erweiterte Fehlermeldung wurde bereits in die Zwischenablage kopiert und ka
                 // The percentage is only shown while strictly between 0 and 100. For example,
                 // after 1 MB of a 4 MB file this is 25. A zero-length source gives zero reads, so
                 // the division is never reached.
-                var tots = Convert.ToInt32((total * 100) / tot);
-                if (tots > 0 & tots < 100)
+                var percent = Convert.ToInt32((total * 100) / length);
+                if (percent > 0 & percent < 100)
                 {
-                    job.Fortschritt = tots;
+                    job.Fortschritt = percent;
                 }
             }
             read.Close();
@@ -888,14 +888,14 @@ Eine erweiterte Fehlermeldung wurde bereits in die Zwischenablage kopiert und ka
             Uri src = new Uri(job.Ausgangsordner);
             Uri dest = new Uri(job.Zielordner);
 
-            string n = "";
+            string passwort = "";
             try
             {
-                n = Encryption.DecryptString(job.Pass, "FolderSync");
+                passwort = Encryption.DecryptString(job.Pass, "FolderSync");
             }
             catch (Exception)
             {
-                n = "";
+                passwort = "";
             }
 
             // A network login is tried only when a folder cannot be reached and both a user and a
@@ -903,7 +903,7 @@ Eine erweiterte Fehlermeldung wurde bereits in die Zwischenablage kopiert und ka
             // empty and no login is tried.
             if (!Directory.Exists(diSource.FullName) || !Directory.Exists(diTarget.FullName))
             {
-                if (job.User != "" && n != "")
+                if (job.User != "" && passwort != "")
                 {
                     Log("Try login");
                     try
@@ -913,14 +913,14 @@ Eine erweiterte Fehlermeldung wurde bereits in die Zwischenablage kopiert und ka
                             Log("Network connection source host:" + src.Host + " User:" + job.User);
                             // The connection object is created but not kept. The login has to stay
                             // in effect long enough for the directory calls in SyncDir below.
-                            new NetworkConnection.NetworkConnection(@"\\" + src.Host, new NetworkCredential(job.User, n));
+                            new NetworkConnection.NetworkConnection(@"\\" + src.Host, new NetworkCredential(job.User, passwort));
                             Log("Network connection done");
 
                         }
                         if (dest.IsUnc && !dest.IsLoopback)
                         {
                             Log("Network connection destination host:" + dest.Host + " User:" + job.User);
-                            new NetworkConnection.NetworkConnection(@"\\" + dest.Host, new NetworkCredential(job.User, n));
+                            new NetworkConnection.NetworkConnection(@"\\" + dest.Host, new NetworkCredential(job.User, passwort));
                             Log("Network connection done");
                         }
                     }
@@ -963,7 +963,7 @@ Eine erweiterte Fehlermeldung wurde bereits in die Zwischenablage kopiert und ka
         if (Konfigurationsdaten.Notification)
         {
             var notificationManager = new NotificationManager();
-            notificationManager.Show("Easy Sync", (LANG_DE ? "Synchronisation " : "Synchronization") + job.Name + (LANG_DE ? " abgeschlossen" : " completed"), NotificationType.Success, "", null, onClick: () => SomeAction());
+            notificationManager.Show("Easy Sync", (LANG_DE ? "Synchronisation " : "Synchronization") + job.Name + (LANG_DE ? " abgeschlossen" : " completed"), NotificationType.Success, "", null, onClick: () => RestoreWindow());
         }
 
         TopBar.IsEnabled = true;
@@ -995,28 +995,28 @@ Eine erweiterte Fehlermeldung wurde bereits in die Zwischenablage kopiert und ka
         {
             Log("Sync tasks run");
 
-            foreach (Aufgabe aufgaben in AufgabenCollection)
+            foreach (Aufgabe aufgabe in AufgabenCollection)
             {
                 Log("Sync task run");
                 // Manual and startup runs set Timer2 to zero, so every job runs now whatever its
                 // countdown.
                 if (NOTIMER)
                 {
-                    aufgaben.Timer2 = 0;
+                    aufgabe.Timer2 = 0;
                 }
 
                 // Timer2 counts down the minutes left for a job, and the 60-second timer lowers it
                 // by one per tick. For example, Timer = 5 runs the job on roughly every sixth
                 // tick, because Timer2 goes 5, 4, 3, 2, 1, 0 and is then reset.
-                if (aufgaben.Timer2 > 0)
+                if (aufgabe.Timer2 > 0)
                 {
-                    if (aufgaben.Timer_aktiv)
+                    if (aufgabe.Timer_aktiv)
                     {
-                        aufgaben.Status = (LANG_DE ? "Nächste Ausführung in " + aufgaben.Timer2 + " Minute(n)" : "Next sync in " + aufgaben.Timer2 + " minute(s)");
-                        aufgaben.Timer2 = aufgaben.Timer2 - 1;
+                        aufgabe.Status = (LANG_DE ? "Nächste Ausführung in " + aufgabe.Timer2 + " Minute(n)" : "Next sync in " + aufgabe.Timer2 + " minute(s)");
+                        aufgabe.Timer2 = aufgabe.Timer2 - 1;
                     }
                     else
-                        aufgaben.Status = (LANG_DE ? "Automatische Ausführung nicht geplant" : "Automatic sync not planned");
+                        aufgabe.Status = (LANG_DE ? "Automatische Ausführung nicht geplant" : "Automatic sync not planned");
 
 
                 }
@@ -1026,7 +1026,7 @@ Eine erweiterte Fehlermeldung wurde bereits in die Zwischenablage kopiert und ka
 
                     // The countdown is reset before the copy starts, so the next scheduled run is
                     // measured from this start.
-                    aufgaben.Timer2 = aufgaben.Timer;
+                    aufgabe.Timer2 = aufgabe.Timer;
 
                     // kopiert is a field shared with SyncDir. It is zeroed per job so each status
                     // line counts only that job's files.
@@ -1035,68 +1035,68 @@ Eine erweiterte Fehlermeldung wurde bereits in die Zwischenablage kopiert und ka
                     cb = cb - 1;
                     // The view may only be touched on the UI thread, and this loop runs on a
                     // worker thread.
-                    Dispatcher.Invoke(() => Aufgabenlistview.ScrollIntoView(aufgaben));
+                    Dispatcher.Invoke(() => Aufgabenlistview.ScrollIntoView(aufgabe));
 
                     DirectoryInfo diSource;
-                    if (!aufgaben.Ausgangsordner.StartsWith(@"\"))
+                    if (!aufgabe.Ausgangsordner.StartsWith(@"\"))
                     {
-                        diSource = new DirectoryInfo(@"\\?\" + aufgaben.Ausgangsordner);
+                        diSource = new DirectoryInfo(@"\\?\" + aufgabe.Ausgangsordner);
                     }
                     else
                     {
-                        diSource = new DirectoryInfo(aufgaben.Ausgangsordner);
+                        diSource = new DirectoryInfo(aufgabe.Ausgangsordner);
                     }
 
                     DirectoryInfo diTarget;
-                    if (!aufgaben.Zielordner.StartsWith(@"\"))
+                    if (!aufgabe.Zielordner.StartsWith(@"\"))
                     {
-                        diTarget = new DirectoryInfo(@"\\?\" + aufgaben.Zielordner);
+                        diTarget = new DirectoryInfo(@"\\?\" + aufgabe.Zielordner);
                     }
                     else
                     {
-                        diTarget = new DirectoryInfo(aufgaben.Zielordner);
+                        diTarget = new DirectoryInfo(aufgabe.Zielordner);
                     }
-                    aufgaben.Fortschritt = 0;
-                    Log((LANG_DE ? "Synchronisierung gestartet: " : "Synchronize") + aufgaben.Name + " : " + aufgaben.Ausgangsordner + " -> " + aufgaben.Zielordner, true);
+                    aufgabe.Fortschritt = 0;
+                    Log((LANG_DE ? "Synchronisierung gestartet: " : "Synchronize") + aufgabe.Name + " : " + aufgabe.Ausgangsordner + " -> " + aufgabe.Zielordner, true);
 
                     // The same trial limit as in the single-job run. Here the loop moves on to the
                     // next job instead of returning.
                     if (dov > 20)
                     {
-                        aufgaben.Fortschritt = 0;
-                        aufgaben.Status = LANG_DE ? "Testphase beendet! Wenn Ihnen das Programm gefällt, können Sie es gerne unter https://vendor.example/ erwerben." : "Test phase finished! If you like EasySync, you can buy it on https://vendor-en.example/ .";
+                        aufgabe.Fortschritt = 0;
+                        aufgabe.Status = LANG_DE ? "Testphase beendet! Wenn Ihnen das Programm gefällt, können Sie es gerne unter https://vendor.example/ erwerben." : "Test phase finished! If you like EasySync, you can buy it on https://vendor-en.example/ .";
                         
                     }
                     else
                     {
-                        Uri src = new Uri(aufgaben.Ausgangsordner);
-                        Uri dest = new Uri(aufgaben.Zielordner);
+                        Uri src = new Uri(aufgabe.Ausgangsordner);
+                        Uri dest = new Uri(aufgabe.Zielordner);
 
-                        string n = "";
+                        string passwort = "";
                         try
                         {
-                            n = Encryption.DecryptString(aufgaben.Pass, "FolderSync");
+                            passwort = Encryption.DecryptString(aufgabe.Pass, "FolderSync");
                         }
                         catch (Exception)
                         {
-                            n = "";
+                            passwort = "";
                         }
 
                         if (!Directory.Exists(diSource.FullName) || !Directory.Exists(diTarget.FullName))
                         {
-                            if (aufgaben.User != "" && n != "")
+                            if (aufgabe.User != "" && passwort != "")
                             {
                                 try
                                 {
                                     if (src.IsUnc && !src.IsLoopback)
                                     {
-                                        Log("Network connection source host:" + src.Host + " User:" + aufgaben.User);
-                                        new NetworkConnection.NetworkConnection(@"\\" + src.Host, new NetworkCredential(aufgaben.User, n));
+                                        Log("Network connection source host:" + src.Host + " User:" + aufgabe.User);
+                                        new NetworkConnection.NetworkConnection(@"\\" + src.Host, new NetworkCredential(aufgabe.User, passwort));
                                     }
                                     if (dest.IsUnc && !dest.IsLoopback)
                                     {
-                                        Log("Network connection destination host:" + dest.Host + " User:" + aufgaben.User);
-                                        new NetworkConnection.NetworkConnection(@"\\" + dest.Host, new NetworkCredential(aufgaben.User, n));
+                                        Log("Network connection destination host:" + dest.Host + " User:" + aufgabe.User);
+                                        new NetworkConnection.NetworkConnection(@"\\" + dest.Host, new NetworkCredential(aufgabe.User, passwort));
                                     }
 
                                 }
@@ -1108,28 +1108,28 @@ Eine erweiterte Fehlermeldung wurde bereits in die Zwischenablage kopiert und ka
 
                         }
 
-                        aufgaben.Status = LANG_DE ? "Prüfe Ordner" : "Checking folder";
+                        aufgabe.Status = LANG_DE ? "Prüfe Ordner" : "Checking folder";
 
 
-                        SyncDir(diSource, diTarget, aufgaben);
+                        SyncDir(diSource, diTarget, aufgabe);
 
-                        if (aufgaben.Option_Beidseitig)
+                        if (aufgabe.Option_Beidseitig)
                         {
-                            SyncDir(diTarget, diSource, aufgaben);
+                            SyncDir(diTarget, diSource, aufgabe);
 
                         }
                         else
                         {
-                            if (aufgaben.Option_Loeschen && diSource.Exists)
-                                DeleteinTarget(diTarget, diSource, aufgaben);
+                            if (aufgabe.Option_Loeschen && diSource.Exists)
+                                DeleteinTarget(diTarget, diSource, aufgabe);
                         }
 
-                        aufgaben.Fortschritt = 0;
+                        aufgabe.Fortschritt = 0;
                         if (LANG_DE) {
-                            aufgaben.Status = "Zuletzt beendet: " + DateTime.Now.ToLongDateString() + " " + DateTime.Now.ToLongTimeString() + ". Es wurden " + kopiert.ToString() + " Dateien synchronisiert";
+                            aufgabe.Status = "Zuletzt beendet: " + DateTime.Now.ToLongDateString() + " " + DateTime.Now.ToLongTimeString() + ". Es wurden " + kopiert.ToString() + " Dateien synchronisiert";
                         }
                         else {
-                            aufgaben.Status = "Last finished: " + DateTime.Now.ToLongDateString() + " " + DateTime.Now.ToLongTimeString() + ". " + kopiert.ToString() + " files synchronized";
+                            aufgabe.Status = "Last finished: " + DateTime.Now.ToLongDateString() + " " + DateTime.Now.ToLongTimeString() + ". " + kopiert.ToString() + " files synchronized";
                         }
                     }
 
@@ -1141,7 +1141,7 @@ Eine erweiterte Fehlermeldung wurde bereits in die Zwischenablage kopiert und ka
         if (WASGEMACHT && Konfigurationsdaten.Notification)
         {
             var notificationManager = new NotificationManager();
-            notificationManager.Show("Easy Sync", "Alle Synchronisationen abgeschlossen", NotificationType.Success, "", null, onClick: () => SomeAction());
+            notificationManager.Show("Easy Sync", "Alle Synchronisationen abgeschlossen", NotificationType.Success, "", null, onClick: () => RestoreWindow());
         }
 
         TopBar.IsEnabled = true;
@@ -1155,7 +1155,7 @@ Eine erweiterte Fehlermeldung wurde bereits in die Zwischenablage kopiert und ka
     }
     #endregion
 
-    private void SomeAction()
+    private void RestoreWindow()
     {
         WindowState = WindowState.Normal;
     }
