@@ -285,7 +285,7 @@ namespace EasySync
         /// Two-way sync and delete exclude each other: switching one on switches the other off.
         /// Switching one off leaves the other unchanged.
         /// </summary>
-        private void Ts_Option_Beidseitig_IsCheckedChanged(object sender, EventArgs e)
+        private void Ts_Option_Beidseitig_Toggled(object sender, EventArgs e)
         {
             if(ts_Option_Beidseitig.IsOn == true)
             {
@@ -293,7 +293,7 @@ namespace EasySync
             }
         }
 
-        private void Ts_Option_Loeschen_IsCheckedChanged(object sender, EventArgs e)
+        private void Ts_Option_Loeschen_Toggled(object sender, EventArgs e)
         {
             if(ts_Option_Loeschen.IsOn == true)
             {
