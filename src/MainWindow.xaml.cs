@@ -79,7 +79,7 @@ namespace EasySync
                 catch (Exception ex)
                 {
                     Log("Error CreateDirectory LocalApplicationData: " + ex.Message);
-                    Log($"{MyLocalAppData}");
+                    Log(MyLocalAppData);
                 }
             }
             
@@ -285,7 +285,7 @@ namespace EasySync
             {
                 System.Windows.Clipboard.SetText(exp.ToString());
                 // ReSharper disable once LocalizableElement
-                // Antwort ist auf Deutsch unabhängig vom Systemlangu.age.
+                // Antwort ist auf Deutsch unabhängig von der Systemsprache.
                 System.Windows.MessageBox.Show(@"Das Programm muss nach einem Fehler leider beendet werden. Bitte wenden Sie sich mit folgender Fehlermeldung gerne an info@vendor.example: 
 
 Eine erweiterte Fehlermeldung wurde bereits in die Zwischenablage kopiert und kann über 'Einfügen' in Ihrem E-Mail-Programm eingefügt werden.
@@ -756,7 +756,7 @@ Eine erweiterte Fehlermeldung wurde bereits in die Zwischenablage kopiert und ka
 
 
     /// <summary>
-    ///     cop one file.
+    ///     Copy one file.
     /// </summary>
     private void FileCopy(FileInfo source, FileInfo target, Aufgabe job)
     {
@@ -1402,7 +1402,7 @@ Eine erweiterte Fehlermeldung wurde bereits in die Zwischenablage kopiert und ka
         PAUSE_DIALOG = true;
         Info meinedialog = new Info();
         meinedialog.logbox.Text = string.Join(Environment.NewLine, logdatei);
-        bool? result = meinedialog.ShowDialog();
+        meinedialog.ShowDialog();
         PAUSE_DIALOG = false;
     }
 
