@@ -995,28 +995,28 @@ Eine erweiterte Fehlermeldung wurde bereits in die Zwischenablage kopiert und ka
         {
             Log("Sync tasks run");
 
-            foreach (Aufgabe aufgabe in AufgabenCollection)
+            foreach (Aufgabe aufgaben in AufgabenCollection)
             {
                 Log("Sync task run");
                 // Manual and startup runs set Timer2 to zero, so every job runs now whatever its
                 // countdown.
                 if (NOTIMER)
                 {
-                    aufgabe.Timer2 = 0;
+                    aufgaben.Timer2 = 0;
                 }
 
                 // Timer2 counts down the minutes left for a job, and the 60-second timer lowers it
                 // by one per tick. For example, Timer = 5 runs the job on roughly every sixth
                 // tick, because Timer2 goes 5, 4, 3, 2, 1, 0 and is then reset.
-                if (aufgabe.Timer2 > 0)
+                if (aufgaben.Timer2 > 0)
                 {
-                    if (aufgabe.Timer_aktiv)
+                    if (aufgaben.Timer_aktiv)
                     {
-                        aufgabe.Status = (LANG_DE ? "Nächste Ausführung in " + aufgabe.Timer2 + " Minute(n)" : "Next sync in " + aufgabe.Timer2 + " minute(s)");
-                        aufgabe.Timer2 = aufgabe.Timer2 - 1;
+                        aufgaben.Status = (LANG_DE ? "Nächste Ausführung in " + aufgaben.Timer2 + " Minute(n)" : "Next sync in " + aufgaben.Timer2 + " minute(s)");
+                        aufgaben.Timer2 = aufgaben.Timer2 - 1;
                     }
                     else
-                        aufgabe.Status = (LANG_DE ? "Automatische Ausführung nicht geplant" : "Automatic sync not planned");
+                        aufgaben.Status = (LANG_DE ? "Automatische Ausführung nicht geplant" : "Automatic sync not planned");
 
 
                 }
@@ -1026,7 +1026,7 @@ Eine erweiterte Fehlermeldung wurde bereits in die Zwischenablage kopiert und ka
 
                     // The countdown is reset before the copy starts, so the next scheduled run is
                     // measured from this start.
-                    aufgabe.Timer2 = aufgabe.Timer;
+                    aufgaben.Timer2 = aufgaben.Timer;
 
                     // kopiert is a field shared with SyncDir. It is zeroed per job so each status
                     // line counts only that job's files.
@@ -1035,47 +1035,47 @@ Eine erweiterte Fehlermeldung wurde bereits in die Zwischenablage kopiert und ka
                     cb = cb - 1;
                     // The view may only be touched on the UI thread, and this loop runs on a
                     // worker thread.
-                    Dispatcher.Invoke(() => Aufgabenlistview.ScrollIntoView(aufgabe));
+                    Dispatcher.Invoke(() => Aufgabenlistview.ScrollIntoView(aufgaben));
 
                     DirectoryInfo diSource;
-                    if (!aufgabe.Ausgangsordner.StartsWith(@"\"))
+                    if (!aufgaben.Ausgangsordner.StartsWith(@"\"))
                     {
-                        diSource = new DirectoryInfo(@"\\?\" + aufgabe.Ausgangsordner);
+                        diSource = new DirectoryInfo(@"\\?\" + aufgaben.Ausgangsordner);
                     }
                     else
                     {
-                        diSource = new DirectoryInfo(aufgabe.Ausgangsordner);
+                        diSource = new DirectoryInfo(aufgaben.Ausgangsordner);
                     }
 
                     DirectoryInfo diTarget;
-                    if (!aufgabe.Zielordner.StartsWith(@"\"))
+                    if (!aufgaben.Zielordner.StartsWith(@"\"))
                     {
-                        diTarget = new DirectoryInfo(@"\\?\" + aufgabe.Zielordner);
+                        diTarget = new DirectoryInfo(@"\\?\" + aufgaben.Zielordner);
                     }
                     else
                     {
-                        diTarget = new DirectoryInfo(aufgabe.Zielordner);
+                        diTarget = new DirectoryInfo(aufgaben.Zielordner);
                     }
-                    aufgabe.Fortschritt = 0;
-                    Log((LANG_DE ? "Synchronisierung gestartet: " : "Synchronize") + aufgabe.Name + " : " + aufgabe.Ausgangsordner + " -> " + aufgabe.Zielordner, true);
+                    aufgaben.Fortschritt = 0;
+                    Log((LANG_DE ? "Synchronisierung gestartet: " : "Synchronize") + aufgaben.Name + " : " + aufgaben.Ausgangsordner + " -> " + aufgaben.Zielordner, true);
 
                     // The same trial limit as in the single-job run. Here the loop moves on to the
                     // next job instead of returning.
                     if (dov > 20)
                     {
-                        aufgabe.Fortschritt = 0;
-                        aufgabe.Status = LANG_DE ? "Testphase beendet! Wenn Ihnen das Programm gefällt, können Sie es gerne unter https://vendor.example/ erwerben." : "Test phase finished! If you like EasySync, you can buy it on https://vendor-en.example/ .";
+                        aufgaben.Fortschritt = 0;
+                        aufgaben.Status = LANG_DE ? "Testphase beendet! Wenn Ihnen das Programm gefällt, können Sie es gerne unter https://vendor.example/ erwerben." : "Test phase finished! If you like EasySync, you can buy it on https://vendor-en.example/ .";
                         
                     }
                     else
                     {
-                        Uri src = new Uri(aufgabe.Ausgangsordner);
-                        Uri dest = new Uri(aufgabe.Zielordner);
+                        Uri src = new Uri(aufgaben.Ausgangsordner);
+                        Uri dest = new Uri(aufgaben.Zielordner);
 
                         string passwort = "";
                         try
                         {
-                            passwort = Encryption.DecryptString(aufgabe.Pass, "FolderSync");
+                            passwort = Encryption.DecryptString(aufgaben.Pass, "FolderSync");
                         }
                         catch (Exception)
                         {
@@ -1084,19 +1084,19 @@ Eine erweiterte Fehlermeldung wurde bereits in die Zwischenablage kopiert und ka
 
                         if (!Directory.Exists(diSource.FullName) || !Directory.Exists(diTarget.FullName))
                         {
-                            if (aufgabe.User != "" && passwort != "")
+                            if (aufgaben.User != "" && passwort != "")
                             {
                                 try
                                 {
                                     if (src.IsUnc && !src.IsLoopback)
                                     {
-                                        Log("Network connection source host:" + src.Host + " User:" + aufgabe.User);
-                                        new NetworkConnection.NetworkConnection(@"\\" + src.Host, new NetworkCredential(aufgabe.User, passwort));
+                                        Log("Network connection source host:" + src.Host + " User:" + aufgaben.User);
+                                        new NetworkConnection.NetworkConnection(@"\\" + src.Host, new NetworkCredential(aufgaben.User, passwort));
                                     }
                                     if (dest.IsUnc && !dest.IsLoopback)
                                     {
-                                        Log("Network connection destination host:" + dest.Host + " User:" + aufgabe.User);
-                                        new NetworkConnection.NetworkConnection(@"\\" + dest.Host, new NetworkCredential(aufgabe.User, passwort));
+                                        Log("Network connection destination host:" + dest.Host + " User:" + aufgaben.User);
+                                        new NetworkConnection.NetworkConnection(@"\\" + dest.Host, new NetworkCredential(aufgaben.User, passwort));
                                     }
 
                                 }
@@ -1108,28 +1108,28 @@ Eine erweiterte Fehlermeldung wurde bereits in die Zwischenablage kopiert und ka
 
                         }
 
-                        aufgabe.Status = LANG_DE ? "Prüfe Ordner" : "Checking folder";
+                        aufgaben.Status = LANG_DE ? "Prüfe Ordner" : "Checking folder";
 
 
-                        SyncDir(diSource, diTarget, aufgabe);
+                        SyncDir(diSource, diTarget, aufgaben);
 
-                        if (aufgabe.Option_Beidseitig)
+                        if (aufgaben.Option_Beidseitig)
                         {
-                            SyncDir(diTarget, diSource, aufgabe);
+                            SyncDir(diTarget, diSource, aufgaben);
 
                         }
                         else
                         {
-                            if (aufgabe.Option_Loeschen && diSource.Exists)
-                                DeleteinTarget(diTarget, diSource, aufgabe);
+                            if (aufgaben.Option_Loeschen && diSource.Exists)
+                                DeleteinTarget(diTarget, diSource, aufgaben);
                         }
 
-                        aufgabe.Fortschritt = 0;
+                        aufgaben.Fortschritt = 0;
                         if (LANG_DE) {
-                            aufgabe.Status = "Zuletzt beendet: " + DateTime.Now.ToLongDateString() + " " + DateTime.Now.ToLongTimeString() + ". Es wurden " + kopiert.ToString() + " Dateien synchronisiert";
+                            aufgaben.Status = "Zuletzt beendet: " + DateTime.Now.ToLongDateString() + " " + DateTime.Now.ToLongTimeString() + ". Es wurden " + kopiert.ToString() + " Dateien synchronisiert";
                         }
                         else {
-                            aufgabe.Status = "Last finished: " + DateTime.Now.ToLongDateString() + " " + DateTime.Now.ToLongTimeString() + ". " + kopiert.ToString() + " files synchronized";
+                            aufgaben.Status = "Last finished: " + DateTime.Now.ToLongDateString() + " " + DateTime.Now.ToLongTimeString() + ". " + kopiert.ToString() + " files synchronized";
                         }
                     }
 
